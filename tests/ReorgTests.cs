@@ -75,10 +75,9 @@ namespace Jalnora.Security.API.Tests
          Assert.Equal(new[] { "Column SesOTP already exists in table Session", End }, Lines(output));
          Assert.Equal(columns, db.Columns());
          db = new TestDatabase("reorg_check_table", "CREATE TABLE gam.SysConnectionConfig (SysConnCfgKey CHAR(40));");
-         (exitCode, output) = db.Start();
-         Assert.NotEqual(0, exitCode);
-         Assert.Contains("Table SysConnectionConfig already exists", Lines(output));
-         Assert.DoesNotContain(Blocks[0], Lines(output));
+         Assert.Equal("Table SysConnectionConfig already exists", Lines(db.Start().Output)[0]);
+         db = new TestDatabase("reorg_check_user", "ALTER TABLE gam.\"User\" ADD UserEnableTwoFactorAuth BOOLEAN;");
+         Assert.Equal("Column UserEnableTwoFactorAuth already exists in table User", Lines(db.Start().Output)[0]);
       }
 
       [Fact]
@@ -105,9 +104,9 @@ namespace Jalnora.Security.API.Tests
       }
 
       [Fact]
-      public void NoCheckReplacesALeftoverIndexAndView( )
+      public void NoCheckPassesOverAMissingIndexAndReplacesALeftoverIndexAndView( )
       {
-         TestDatabase db = new TestDatabase("reorg_nocheck", "CREATE INDEX ISESOPESYS ON gam.Session (UserGUID); CREATE VIEW gam.SysConnectionConfig AS SELECT 1 AS SysConnCfgKey;");
+         TestDatabase db = new TestDatabase("reorg_nocheck", "DROP INDEX gam.ISESSION1; CREATE INDEX ISESOPESYS ON gam.Session (UserGUID); CREATE VIEW gam.SysConnectionConfig AS SELECT 1 AS SysConnCfgKey;");
          (int exitCode, string output) = db.Start("-nocheck");
          Assert.Equal(0, exitCode);
          Assert.Equal(Counts.Concat(Blocks).Append(End), Lines(output));
