@@ -25,9 +25,6 @@ namespace Jalnora.Security.API
       protected int EventSuscriptionCount ;
       protected string scmdbuf ;
       protected string sSchemaVar ;
-      protected string sTableName ;
-      protected string sMySchemaName ;
-      protected string sMyColumnName ;
       protected bool ntablename ;
       protected bool nschemaname ;
       protected bool ncolumnname ;
@@ -776,8 +773,6 @@ namespace Jalnora.Security.API
          P00056_AUserCount = new int[1] ;
          P00067_AEventSuscriptionCount = new int[1] ;
          sSchemaVar = "";
-         sTableName = "";
-         sMySchemaName = "";
          tablename = "";
          ntablename = false ;
          schemaname = "";
@@ -790,7 +785,6 @@ namespace Jalnora.Security.API
          P00089_ntablename = new bool[] {false} ;
          P00089_Aschemaname = new string[] {""} ;
          P00089_nschemaname = new bool[] {false} ;
-         sMyColumnName = "";
          columnname = "";
          ncolumnname = false ;
          attrelid = "";
