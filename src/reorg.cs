@@ -614,8 +614,7 @@ namespace Jalnora.Security.API
       private bool tableexist( string sTableName ,
                                string sMySchemaName )
       {
-         bool returnValue;
-         returnValue = false;
+         bool returnValue = false;
          pr_default.execute(6, new Object[] {sTableName, sMySchemaName});
          // The cursor is read until its status is 101. Each row only sets the result to true.
          while ( (pr_default.getStatus(6) != 101) )
@@ -650,8 +649,7 @@ namespace Jalnora.Security.API
                                 string sMySchemaName ,
                                 string sMyColumnName )
       {
-         bool returnValue;
-         returnValue = false;
+         bool returnValue = false;
          pr_default.execute(8, new Object[] {sTableName, sMySchemaName, sMyColumnName});
          while ( (pr_default.getStatus(8) != 101) )
          {
