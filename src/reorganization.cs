@@ -14,7 +14,7 @@ namespace Jalnora.Security.API
          // An empty config file name falls back to "client.exe.config"; a name already set is
          // kept.
          if (GeneXus.Configuration.Config.ConfigFileName.Length==0)
-         GeneXus.Configuration.Config.ConfigFileName = "client.exe.config";
+            GeneXus.Configuration.Config.ConfigFileName = "client.exe.config";
          try
          {
             new reorg().execute();
