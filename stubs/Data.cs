@@ -1,7 +1,6 @@
 // Stand-in for the runtime's GeneXus.Data and GeneXus.Data.ADO: a data store is a PostgreSQL data
 // source, and a command runs one statement on it through Npgsql, each taking effect on its own.
 using System;
-using GeneXus.Data;
 using Npgsql;
 namespace GeneXus.Data
 {
